@@ -5,7 +5,6 @@ using System.Collections;
 using System.Diagnostics;
 using System.Linq;
 using System.Net;
-using System.Runtime.CompilerServices;
 using System.Security;
 
 namespace com.sap.nw.nwbc.util.trace
@@ -86,12 +85,10 @@ namespace com.sap.nw.nwbc.util.trace
     {
         private readonly string _method;
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public Footprint() : this(null)
         {
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
         public Footprint(string text, params object[] values)
         {
             var frame = new StackTrace().GetFrames().FirstOrDefault(f => f.GetMethod().DeclaringType != typeof(Footprint));
