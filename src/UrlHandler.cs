@@ -173,14 +173,13 @@ namespace com.sap.nw.nwbc.urlhandler
         public void NewProcess()
         {
             // Several paths can reach this method: the open failing, the channel closing or
-            // faulting, or a dispatch failing. The flag is set on the handler thread, and any call
-            // that sees it set does nothing.
+            // faulting, or a dispatch failing. The flag is set before the work is queued, and any
+            // later call that sees it set does nothing.
             if (!_newProcessAlreadyStarted)
             {
+                _newProcessAlreadyStarted = true;
                 UrlHandlerThread.Thread.Run((state, parameters) =>
                 {
-                    _newProcessAlreadyStarted = true;
-
                     // A shortcut is passed quoted so spaces survive. For example, C:\My
                     // Files\a.sap becomes /shortcut="C:\My Files\a.sap".
                     string argument = _type == StartupType.ExternalUrl

@@ -52,6 +52,7 @@ namespace com.sap.nw.nwbc.urlhandler.processagent
             _isOpen = false;
             _agentClient.CommunicationChannelReady -= CommunicationChannelReady;
             _agentClient.CommunicationChannelClosed -= CommunicationChannelError;
+            _agentClient.CommunicationChannelFaulted -= CommunicationChannelError;
             _agentClient.CloseChannel();
             // After this, _agentClient is null, so no other member may be called.
             _agentClient = null;
