@@ -97,8 +97,7 @@ namespace com.sap.nw.nwbc.urlhandler
             // selected installation.
             if (BasicSystemInformation.IsDebugBuild)
             {
-                string path = System.AppDomain.CurrentDomain.BaseDirectory;
-                InstallationFolder = path;
+                InstallationFolder = System.AppDomain.CurrentDomain.BaseDirectory;
             }
             else
             {

@@ -72,8 +72,7 @@ namespace com.sap.nw.nwbc.urlhandler.UI
 			// installation.
 			if (BasicSystemInformation.IsDebugBuild)
 			{
-				String baseDirectory = AppDomain.CurrentDomain.BaseDirectory;
-				InstallationFolder = baseDirectory;
+				InstallationFolder = AppDomain.CurrentDomain.BaseDirectory;
 			}
 			else
 			{

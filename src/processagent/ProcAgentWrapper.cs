@@ -141,8 +141,7 @@ namespace com.sap.nw.nwbc.urlhandler.processagent
                 {
                     if (_isOpen)
                     {
-                        var result = _agentClient.DispatchExtStartup(startupCmd, type);
-                        return result;
+                        return _agentClient.DispatchExtStartup(startupCmd, type);
                     }
                 }
                 catch (TimeoutException)
