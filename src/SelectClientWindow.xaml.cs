@@ -112,8 +112,8 @@ namespace com.sap.nw.nwbc.urlhandler
         /// </summary>
         private void OnSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            var item = (ListView)sender;
-            _okButton.IsEnabled = (item.SelectedItem != null);
+            var listView = (ListView)sender;
+            _okButton.IsEnabled = (listView.SelectedItem != null);
         }
 
         /// <summary>
